@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using EnvDTE80;
 using Microsoft.VisualStudio.CommandBars;
+using Microsoft.VisualStudio.Shell.Interop;
 using TabsStudioExt;
 using AddinsCommon;
 
@@ -100,6 +101,16 @@ namespace TabsStudioXMenu
                     break;
                 }
             }
+        }
+        /// <summary>
+        /// Copies Visual Studio's own tab menu for the kind of window into the menu, before the
+        /// host's separator.
+        /// </summary>
+        private void AddExternalCommands(System.Windows.Controls.ContextMenu menu, bool isDocumentWindow)
+        {
+            CommandBar commandBar = ((CommandBars)this.dte.CommandBars)[isDocumentWindow ? "Easy MDI Document Window" : "Easy MDI Tool Window"];
+            foreach (object item in this.CreateExternalMenuItems(commandBar.Controls))
+                this.PlaceMenuItem(item, menu);
         }
         /// <summary>
         /// Builds WPF items for the given controls, recursing into popups; controls are indexed
