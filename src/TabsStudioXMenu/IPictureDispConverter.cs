@@ -133,9 +133,10 @@ namespace TabsStudioXMenu
                             // are always 4-byte aligned; e.g. 16 wide, x=3, y=2 gives 35.
                             int i = y * dib.dsBmih.biWidth + x;
                             // Pixels with zero alpha are skipped and stay transparent in the new
-                            // bitmap, which starts fully transparent.
+                            // bitmap, which starts fully transparent. Rows of a DIB with positive
+                            // height run bottom-up, so row y is drawn at height - 1 - y.
                             if (ptr[i].rgbReserved != 0)
-                                bmp.SetPixel(x, y, Color.FromArgb(ptr[i].rgbReserved, ptr[i].rgbRed,ptr[i].rgbGreen,ptr[i].rgbBlue));
+                                bmp.SetPixel(x, height - 1 - y, Color.FromArgb(ptr[i].rgbReserved, ptr[i].rgbRed,ptr[i].rgbGreen,ptr[i].rgbBlue));
                         }
                     }
                 }

@@ -16,16 +16,20 @@ namespace TabsStudioXMenu
         {
             if (picture == null)
                 return null;
-            Image picture1 = AxHostConverter.PictureFromIPicture(picture);
-            if (!(picture1 is Bitmap))
-                return null;
-            if (mask == null)
-                return DrawingImageToWPFImage(picture1);
-            Image mask1 = AxHostConverter.PictureFromIPicture(mask);
-            if (!(mask1 is Bitmap))
-                return DrawingImageToWPFImage(picture1);
-            else
-                return DrawingImageToWPFImage(ApplyMask(picture1 as Bitmap, mask1 as Bitmap));
+            using (Image picture1 = AxHostConverter.PictureFromIPicture(picture))
+            {
+                if (!(picture1 is Bitmap))
+                    return null;
+                if (mask == null)
+                    return DrawingImageToWPFImage(picture1);
+                using (Image mask1 = AxHostConverter.PictureFromIPicture(mask))
+                {
+                    if (!(mask1 is Bitmap))
+                        return DrawingImageToWPFImage(picture1);
+                    using (Bitmap masked = ApplyMask(picture1 as Bitmap, mask1 as Bitmap))
+                        return DrawingImageToWPFImage(masked);
+                }
+            }
         }
 
         public static System.Windows.Controls.Image PictureToImage(StdPicture picture)
@@ -36,7 +40,8 @@ namespace TabsStudioXMenu
             Bitmap bitmap = IPictureDispConverter.ConvertPixelByPixel(picture as IPictureDisp);
             if (bitmap == null)
                 return null;
-            return DrawingImageToWPFImage(bitmap);
+            using (bitmap)
+                return DrawingImageToWPFImage(bitmap);
         }
         /// <summary>
         /// Round-trips through PNG so WPF keeps the alpha channel; the stream stays open because
