@@ -115,7 +115,7 @@ namespace TabsStudioXMenu
             // The return value is not checked; if the call fails the zeroed struct gives a bit
             // count of 0 and null is returned.
             GetObjectDIBSection((IntPtr)ipd.Handle, Marshal.SizeOf(dib), ref dib);
-            if (dib.dsBmih.biBitCount == (short)32 && dib.dsBmih.biCompression == BI_RGB)
+            if (dib.dsBmih.biBitCount == 32 && dib.dsBmih.biCompression == BI_RGB)
             {
                 int width = dib.dsBm.bmWidth;
                 int height = dib.dsBm.bmHeight;

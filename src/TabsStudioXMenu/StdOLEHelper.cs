@@ -50,12 +50,12 @@ namespace TabsStudioXMenu
         private static System.Windows.Controls.Image DrawingImageToWPFImage(Image image)
         {
             MemoryStream stream = new MemoryStream();
-            image.Save((Stream)stream, ImageFormat.Png);
+            image.Save(stream, ImageFormat.Png);
             BitmapImage dscSource = new BitmapImage();
             dscSource.BeginInit();
-            dscSource.StreamSource = (Stream)stream;
+            dscSource.StreamSource = stream;
             dscSource.EndInit();
-            return new System.Windows.Controls.Image() { Source = (System.Windows.Media.ImageSource)dscSource };
+            return new System.Windows.Controls.Image() { Source = dscSource };
         }
         /// <summary>
         /// Copies the picture into a 32-bit ARGB bitmap, then makes transparent every pixel where
@@ -64,10 +64,10 @@ namespace TabsStudioXMenu
         private static Bitmap ApplyMask(Bitmap picture, Bitmap mask)
         {
             Bitmap bitmap = new Bitmap(picture.Width, picture.Height, PixelFormat.Format32bppArgb);
-            using (Graphics graphics = Graphics.FromImage((Image)bitmap))
+            using (Graphics graphics = Graphics.FromImage(bitmap))
             {
                 Rectangle rect = new Rectangle(0, 0, picture.Width, picture.Height);
-                graphics.DrawImage((Image)picture, rect);
+                graphics.DrawImage(picture, rect);
             }
             // Only the area covered by both images is masked; pixels outside a smaller mask stay
             // opaque.
@@ -76,7 +76,7 @@ namespace TabsStudioXMenu
                 for (int index2 = 0; index2 < picture.Height && index2 < mask.Height; ++index2)
                 {
                     Color pixel = mask.GetPixel(index1, index2);
-                    if ((int)pixel.R != 0 || (int)pixel.G != 0 || (int)pixel.B != 0)
+                    if (pixel.R != 0 || pixel.G != 0 || pixel.B != 0)
                         bitmap.SetPixel(index1, index2, Color.FromArgb(0, picture.GetPixel(index1, index2)));
                 }
             }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Windows;
 using System.Windows.Controls;
 using EnvDTE80;
 using Microsoft.VisualStudio.CommandBars;
@@ -121,13 +120,13 @@ namespace TabsStudioXMenu
             ArrayList arrayList = new ArrayList();
             for (int index = 1; index <= controls.Count; ++index)
             {
-                CommandBarControl control = controls[(object) index];
+                CommandBarControl control = controls[index];
                 CommandStatus commandStatus = this.commandInfo.GetCommandStatus(control);
                 // Only buttons and popups are copied; other control kinds are skipped.
                 if (commandStatus.IsVisible && !this.IsDefaultCommand(control) && (control is CommandBarButton || control is CommandBarPopup))
                 {
                     MenuItem menuItem = new MenuItem();
-                    menuItem.Header = (object) this.FormatMenuItemCaption(control.Caption);
+                    menuItem.Header = this.FormatMenuItemCaption(control.Caption);
                     menuItem.IsEnabled = commandStatus.IsEnabled;
                     menuItem.IsChecked = commandStatus.IsChecked;
                     if (control is CommandBarButton)
@@ -144,14 +143,13 @@ namespace TabsStudioXMenu
                             }
                             catch (Exception) { }
 
-                            menuItem.Icon = (object) StdOLEHelper.PictureToImage(picture);
+                            menuItem.Icon = StdOLEHelper.PictureToImage(picture);
                         }
                         else
-                            menuItem.Icon = (object) StdOLEHelper.PictureToImage(((_CommandBarButton)commandBarButton).Picture, ((_CommandBarButton)commandBarButton).Mask);
-                        MenuItem menuItem1 = menuItem;
+                            menuItem.Icon = StdOLEHelper.PictureToImage(((_CommandBarButton)commandBarButton).Picture, ((_CommandBarButton)commandBarButton).Mask);
                         // The lambda captures this iteration's control, so each item runs its own
                         // command.
-                        menuItem1.Click += (RoutedEventHandler) ((sender, e) => control.Execute());
+                        menuItem.Click += (sender, e) => control.Execute();
                     }
                     if (control is CommandBarPopup)
                     {
@@ -164,8 +162,8 @@ namespace TabsStudioXMenu
                     }
                     // A separator is never the first entry, so a group start at the top adds none.
                     if (arrayList.Count != 0 && control.BeginGroup)
-                        arrayList.Add((object) new Separator());
-                    arrayList.Add((object) menuItem);
+                        arrayList.Add(new Separator());
+                    arrayList.Add(menuItem);
                 }
             }
             return arrayList;
