@@ -43,10 +43,10 @@ namespace AddinsCommon
             // here.
             if (dte.Name.Equals("Microsoft SQL Server Management Studio"))
             {
-                string str = dte.Version.Substring(6, 2);
-                if (str.Equals("13"))
+                string majorVersion = dte.Version.Substring(6, 2);
+                if (majorVersion.Equals("13"))
                     return VsVersion.Version.SSMS2016;
-                if (str.Equals("11") || str.Equals("12"))
+                if (majorVersion.Equals("11") || majorVersion.Equals("12"))
                     return VsVersion.Version.SSMS2012;
                 else
                     return VsVersion.Version.SSMS;

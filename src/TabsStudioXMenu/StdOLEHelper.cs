@@ -16,17 +16,17 @@ namespace TabsStudioXMenu
         {
             if (picture == null)
                 return null;
-            using (Image picture1 = AxHostConverter.PictureFromIPicture(picture))
+            using (Image pictureImage = AxHostConverter.PictureFromIPicture(picture))
             {
-                if (!(picture1 is Bitmap))
+                if (!(pictureImage is Bitmap))
                     return null;
                 if (mask == null)
-                    return DrawingImageToWPFImage(picture1);
-                using (Image mask1 = AxHostConverter.PictureFromIPicture(mask))
+                    return DrawingImageToWPFImage(pictureImage);
+                using (Image maskImage = AxHostConverter.PictureFromIPicture(mask))
                 {
-                    if (!(mask1 is Bitmap))
-                        return DrawingImageToWPFImage(picture1);
-                    using (Bitmap masked = ApplyMask(picture1 as Bitmap, mask1 as Bitmap))
+                    if (!(maskImage is Bitmap))
+                        return DrawingImageToWPFImage(pictureImage);
+                    using (Bitmap masked = ApplyMask(pictureImage as Bitmap, maskImage as Bitmap))
                         return DrawingImageToWPFImage(masked);
                 }
             }
@@ -51,11 +51,11 @@ namespace TabsStudioXMenu
         {
             MemoryStream stream = new MemoryStream();
             image.Save(stream, ImageFormat.Png);
-            BitmapImage dscSource = new BitmapImage();
-            dscSource.BeginInit();
-            dscSource.StreamSource = stream;
-            dscSource.EndInit();
-            return new System.Windows.Controls.Image() { Source = dscSource };
+            BitmapImage bitmapImage = new BitmapImage();
+            bitmapImage.BeginInit();
+            bitmapImage.StreamSource = stream;
+            bitmapImage.EndInit();
+            return new System.Windows.Controls.Image() { Source = bitmapImage };
         }
         /// <summary>
         /// Copies the picture into a 32-bit ARGB bitmap, then makes transparent every pixel where
@@ -71,13 +71,13 @@ namespace TabsStudioXMenu
             }
             // Only the area covered by both images is masked; pixels outside a smaller mask stay
             // opaque.
-            for (int index1 = 0; index1 < picture.Width && index1 < mask.Width; ++index1)
+            for (int x = 0; x < picture.Width && x < mask.Width; ++x)
             {
-                for (int index2 = 0; index2 < picture.Height && index2 < mask.Height; ++index2)
+                for (int y = 0; y < picture.Height && y < mask.Height; ++y)
                 {
-                    Color pixel = mask.GetPixel(index1, index2);
+                    Color pixel = mask.GetPixel(x, y);
                     if (pixel.R != 0 || pixel.G != 0 || pixel.B != 0)
-                        bitmap.SetPixel(index1, index2, Color.FromArgb(0, picture.GetPixel(index1, index2)));
+                        bitmap.SetPixel(x, y, Color.FromArgb(0, picture.GetPixel(x, y)));
                 }
             }
             return bitmap;

@@ -117,7 +117,7 @@ namespace TabsStudioXMenu
         /// </summary>
         private ArrayList CreateExternalMenuItems(CommandBarControls controls)
         {
-            ArrayList arrayList = new ArrayList();
+            ArrayList menuItems = new ArrayList();
             for (int index = 1; index <= controls.Count; ++index)
             {
                 CommandBarControl control = controls[index];
@@ -161,12 +161,12 @@ namespace TabsStudioXMenu
                             menuItem.Items.Add(obj);
                     }
                     // A separator is never the first entry, so a group start at the top adds none.
-                    if (arrayList.Count != 0 && control.BeginGroup)
-                        arrayList.Add(new Separator());
-                    arrayList.Add(menuItem);
+                    if (menuItems.Count != 0 && control.BeginGroup)
+                        menuItems.Add(new Separator());
+                    menuItems.Add(menuItem);
                 }
             }
-            return arrayList;
+            return menuItems;
         }
         /// <summary>
         /// Inserts the item just before the first control named TabsStudioSeparator; if none exists
