@@ -87,9 +87,9 @@ namespace TabsStudioXMenu
             public int biYPelsPerMeter;
             public int biClrUsed;
             /// <summary>
-            /// Field order and widths mirror the native header; the name is used as written.
+            /// Field order and widths mirror the native header.
             /// </summary>
-            public int bitClrImportant;
+            public int biClrImportant;
         }
         public struct RGBQUAD
         {
