@@ -1,6 +1,7 @@
 using System;
 using EnvDTE;
 using EnvDTE80;
+using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.CommandBars;
 using Microsoft.VisualStudio.OLE.Interop;
 using Microsoft.VisualStudio.Shell;
@@ -60,8 +61,8 @@ namespace TabsStudioXMenu
                 olecmd.cmdID = (uint) command.ID;
                 OLECMD[] rgCmds = new OLECMD[1] {olecmd};
                 Guid cmdGroup = new Guid(command.Guid);
-                // Zero is S_OK; any failure HRESULT drops to the fallback status.
-                if (this.hostCommandDispatcher.QueryStatus(ref cmdGroup, 1U, rgCmds, IntPtr.Zero) == 0)
+                // Any failure HRESULT drops to the fallback status.
+                if (this.hostCommandDispatcher.QueryStatus(ref cmdGroup, 1U, rgCmds, IntPtr.Zero) == VSConstants.S_OK)
                     return new OLECMDFWrapper((OLECMDF) rgCmds[0].cmdf);
             }
             return null;
